@@ -237,9 +237,8 @@ namespace Charger_v2_Manager
 
                 TheGUI.ModelNumber = charger_model;
 
-                // Descriptions and types come from the device, but port1Profile..port4Profile are
-                // not filled from it, so Apply sends null profile data for any port not loaded
-                // from a file since start-up.
+                // Descriptions, profiles and types come from the device, so Apply sends back what
+                // the charger holds for any port not loaded from a file since.
                 ChargerInterface.ChargerProfiles charger_profile = new ChargerInterface.ChargerProfiles();
 
                 charger_profile = charger.GetProfiles();
@@ -249,13 +248,25 @@ namespace Charger_v2_Manager
                 TheGUI.Profile3Description = charger_profile.Description3;
                 TheGUI.Profile4Description = charger_profile.Description4;
 
+                port1Profile.Profile = charger_profile.Profile1;
+                port1Profile.Description = charger_profile.Description1;
+                port2Profile.Profile = charger_profile.Profile2;
+                port2Profile.Description = charger_profile.Description2;
+                port3Profile.Profile = charger_profile.Profile3;
+                port3Profile.Description = charger_profile.Description3;
+                port4Profile.Profile = charger_profile.Profile4;
+                port4Profile.Description = charger_profile.Description4;
+
                 TheGUI.Port1RadioButton = charger_profile.Type1;
                 TheGUI.Port2RadioButton = charger_profile.Type2;
                 TheGUI.Port3RadioButton = charger_profile.Type3;
                 TheGUI.Port4RadioButton = charger_profile.Type4;
 
                 //Start status polling
-                port_update.RunWorkerAsync();
+                if (port_update.IsBusy == false)
+                {
+                    port_update.RunWorkerAsync();
+                }
 
             }
             else
