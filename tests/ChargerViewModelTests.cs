@@ -8,15 +8,14 @@ namespace Charger_v2_Manager.Tests
     /// </summary>
     public class ChargerViewModelTests
     {
+        public static readonly TheoryData<int> Ports = new TheoryData<int> { 1, 2, 3, 4 };
+
         private static object Get(ChargerViewModel gui, string name) => typeof(ChargerViewModel).GetProperty(name).GetValue(gui);
 
         private static void Set(ChargerViewModel gui, string name, object value) => typeof(ChargerViewModel).GetProperty(name).SetValue(gui, value);
 
         [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        [InlineData(3)]
-        [InlineData(4)]
+        [MemberData(nameof(Ports))]
         public void A_description_shows_Custom_and_an_empty_or_null_one_hides_it_and_moves_to_Auto(int port)
         {
             ChargerViewModel gui = new ChargerViewModel();
@@ -36,10 +35,7 @@ namespace Charger_v2_Manager.Tests
         }
 
         [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        [InlineData(3)]
-        [InlineData(4)]
+        [MemberData(nameof(Ports))]
         public void ClearPortProfile_moves_a_Custom_port_to_Auto_even_when_its_description_is_already_empty(int port)
         {
             ChargerViewModel gui = new ChargerViewModel();
@@ -52,10 +48,7 @@ namespace Charger_v2_Manager.Tests
         }
 
         [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        [InlineData(3)]
-        [InlineData(4)]
+        [MemberData(nameof(Ports))]
         public void Choosing_Static_after_Custom_leaves_one_button_checked_and_tells_all_three(int port)
         {
             ChargerViewModel gui = new ChargerViewModel();

@@ -2,6 +2,7 @@
 // serial protocol from a JSON state file: a command word ended by '\r' in, one JSON line out.
 // Usage: ChargerDevice <device end of the serial link> <state file>
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
@@ -13,7 +14,7 @@ JsonObject state = JsonNode.Parse(File.ReadAllText(statePath)).AsObject();
 
 // Each reply holds the state's values under these names.
 string Reply(params string[] names) =>
-    new JsonObject(names.Select(n => new System.Collections.Generic.KeyValuePair<string, JsonNode>(n, state[n]?.DeepClone()))).ToJsonString();
+    new JsonObject(names.Select(name => new KeyValuePair<string, JsonNode>(name, state[name]?.DeepClone()))).ToJsonString();
 
 using SerialPort port = new SerialPort(args[0], 115200, Parity.None, 8, StopBits.One) { NewLine = "\n" };
 port.Open();
@@ -21,9 +22,9 @@ Console.WriteLine($"Charger stand-in listening on {args[0]}");
 
 while (true)
 {
-    string command = port.ReadTo("\r");
-    string word = command.Split(' ', 2)[0];
-    switch (word)
+    // A command word, then for setprofileN a space and the port's profile as JSON.
+    string[] command = port.ReadTo("\r").Split(' ', 2);
+    switch (command[0])
     {
         case "ident":
             port.WriteLine(Reply("Ident"));
@@ -42,8 +43,8 @@ while (true)
         case "setprofile2":
         case "setprofile3":
         case "setprofile4":
-            string n = word.Substring("setprofile".Length);
-            JsonObject profile = JsonNode.Parse(command.Split(' ', 2)[1]).AsObject();
+            string n = command[0].Substring("setprofile".Length);
+            JsonObject profile = JsonNode.Parse(command[1]).AsObject();
             state["Profile" + n] = profile["Profile"]?.DeepClone();
             state["Description" + n] = profile["Desc"]?.DeepClone();
             state["Type" + n] = profile["Type"]?.DeepClone();
