@@ -238,7 +238,7 @@ namespace Charger_v2_Manager
                 TheGUI.ModelNumber = charger_model;
 
                 // Descriptions, profiles and types come from the device, so Apply sends back what
-                // the charger holds for any port not loaded from a file since.
+                // the charger holds for any port not loaded from a file since this Connect.
                 ChargerInterface.ChargerProfiles charger_profile = new ChargerInterface.ChargerProfiles();
 
                 charger_profile = charger.GetProfiles();
