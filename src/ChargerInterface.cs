@@ -194,11 +194,18 @@ namespace Charger_v2_Manager
             if (_isConnected)
             {
                 Port.Open();
-                Port.DiscardInBuffer();
-                Port.Write("status\r");
-                s = Port.ReadLine();
-                // Closing before parsing frees the port even if deserialization throws.
-                Port.Close();
+                try
+                {
+                    Port.DiscardInBuffer();
+                    Port.Write("status\r");
+                    s = Port.ReadLine();
+                }
+                finally
+                {
+                    // Closing before parsing frees the port even if deserialization throws; the
+                    // finally also frees it when the read times out.
+                    Port.Close();
+                }
                 status = JsonSerializer.Deserialize<ChargerData>(s, jsonOptions);
             }
 
@@ -212,10 +219,16 @@ namespace Charger_v2_Manager
             if (_isConnected)
             {
                 Port.Open();
-                Port.DiscardInBuffer();
-                Port.Write("info\r");
-                s = Port.ReadLine();
-                Port.Close();
+                try
+                {
+                    Port.DiscardInBuffer();
+                    Port.Write("info\r");
+                    s = Port.ReadLine();
+                }
+                finally
+                {
+                    Port.Close();
+                }
                 info = JsonSerializer.Deserialize<ChergerInfo>(s, jsonOptions);
             }
 
@@ -229,10 +242,16 @@ namespace Charger_v2_Manager
             if (_isConnected)
             {
                 Port.Open();
-                Port.DiscardInBuffer();
-                Port.Write("getprofiles\r");
-                s = Port.ReadLine();
-                Port.Close();
+                try
+                {
+                    Port.DiscardInBuffer();
+                    Port.Write("getprofiles\r");
+                    s = Port.ReadLine();
+                }
+                finally
+                {
+                    Port.Close();
+                }
                 profiles = JsonSerializer.Deserialize<ChargerProfiles>(s, jsonOptions);
             }
 
@@ -248,21 +267,27 @@ namespace Charger_v2_Manager
             if (_isConnected)
             {
                 Port.Open();
-                Port.DiscardInBuffer();
-                // Values are inserted into the JSON text as they are; a quote or backslash in a
-                // profile or description would change the JSON the device receives.
-                Port.Write($"setprofile1 {{\"Profile\":\"{Profiles.Profile1}\",\"Desc\":\"{Profiles.Description1}\",\"Type\":{Profiles.Type1}}}\r");
-                Port.ReadLine();
-                Port.Write($"setprofile2 {{\"Profile\":\"{Profiles.Profile2}\",\"Desc\":\"{Profiles.Description2}\",\"Type\":{Profiles.Type2}}}\r");
-                Port.ReadLine();
-                Port.Write($"setprofile3 {{\"Profile\":\"{Profiles.Profile3}\",\"Desc\":\"{Profiles.Description3}\",\"Type\":{Profiles.Type3}}}\r");
-                Port.ReadLine();
-                Port.Write($"setprofile4 {{\"Profile\":\"{Profiles.Profile4}\",\"Desc\":\"{Profiles.Description4}\",\"Type\":{Profiles.Type4}}}\r");
-                Port.ReadLine();
-                // No reply is read after "save"; the next call's DiscardInBuffer drops whatever
-                // arrives.
-                Port.Write("save\r");                
-                Port.Close();
+                try
+                {
+                    Port.DiscardInBuffer();
+                    // Values are inserted into the JSON text as they are; a quote or backslash in a
+                    // profile or description would change the JSON the device receives.
+                    Port.Write($"setprofile1 {{\"Profile\":\"{Profiles.Profile1}\",\"Desc\":\"{Profiles.Description1}\",\"Type\":{Profiles.Type1}}}\r");
+                    Port.ReadLine();
+                    Port.Write($"setprofile2 {{\"Profile\":\"{Profiles.Profile2}\",\"Desc\":\"{Profiles.Description2}\",\"Type\":{Profiles.Type2}}}\r");
+                    Port.ReadLine();
+                    Port.Write($"setprofile3 {{\"Profile\":\"{Profiles.Profile3}\",\"Desc\":\"{Profiles.Description3}\",\"Type\":{Profiles.Type3}}}\r");
+                    Port.ReadLine();
+                    Port.Write($"setprofile4 {{\"Profile\":\"{Profiles.Profile4}\",\"Desc\":\"{Profiles.Description4}\",\"Type\":{Profiles.Type4}}}\r");
+                    Port.ReadLine();
+                    // No reply is read after "save"; the next call's DiscardInBuffer drops whatever
+                    // arrives.
+                    Port.Write("save\r");                
+                }
+                finally
+                {
+                    Port.Close();
+                }
             }
         }
     }

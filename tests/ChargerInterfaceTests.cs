@@ -48,6 +48,28 @@ namespace Charger_v2_Manager.Tests
             Assert.Equal(Json(profiles), FromState<ChargerInterface.ChargerProfiles>(File.ReadAllText(link.StatePath)));
         }
 
+        public static readonly TheoryData<Action<ChargerInterface>> Calls = new TheoryData<Action<ChargerInterface>>
+        {
+            charger => charger.GetStatus(),
+            charger => charger.GetInfo(),
+            charger => charger.GetProfiles(),
+            charger => charger.SetProfile(new ChargerInterface.ChargerProfiles())
+        };
+
+        [Theory]
+        [MemberData(nameof(Calls))]
+        public void A_reply_that_times_out_leaves_the_port_free_for_the_next_call(Action<ChargerInterface> call)
+        {
+            using ChargerLink link = new ChargerLink(ExampleState);
+            ChargerInterface charger = new ChargerInterface();
+
+            Assert.True(charger.Connect(link.Host));
+            link.Pause(true);
+            Assert.Throws<TimeoutException>(() => call(charger));
+            link.Pause(false);
+            Assert.NotNull(charger.GetStatus());
+        }
+
         [Fact]
         public void Connect_is_false_without_a_charger_and_nothing_is_read_then()
         {

@@ -34,6 +34,11 @@ namespace Charger_v2_Manager.Tests
             _device.StandardOutput.ReadLine();
         }
 
+        /// <summary>
+        /// Stops the stand-in, as a charger that no longer answers, or lets it go on.
+        /// </summary>
+        public void Pause(bool paused) => Process.Start("kill", $"-{(paused ? "STOP" : "CONT")} {_device.Id}").WaitForExit();
+
         public void Dispose()
         {
             _device.Kill();
