@@ -1,5 +1,6 @@
 using System;
 using System.IO.Ports;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace Charger_v2_Manager
@@ -47,11 +48,13 @@ namespace Charger_v2_Manager
         };
         /// <summary>
         /// Case-insensitive matching lets lowercase or mixed-case JSON keys from the device fill
-        /// the PascalCase properties.
+        /// the PascalCase properties. The encoder escapes only what JSON strings require (quote,
+        /// backslash, control characters) in the values SetProfile sends.
         /// </summary>
         private JsonSerializerOptions jsonOptions = new JsonSerializerOptions
         {
-            PropertyNameCaseInsensitive = true
+            PropertyNameCaseInsensitive = true,
+            Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
         };
 
         /// <summary>
@@ -270,15 +273,14 @@ namespace Charger_v2_Manager
                 try
                 {
                     Port.DiscardInBuffer();
-                    // Values are inserted into the JSON text as they are; a quote or backslash in a
-                    // profile or description would change the JSON the device receives.
-                    Port.Write($"setprofile1 {{\"Profile\":\"{Profiles.Profile1}\",\"Desc\":\"{Profiles.Description1}\",\"Type\":{Profiles.Type1}}}\r");
+                    // Values are written as JSON strings, with a missing one sent as "".
+                    Port.Write($"setprofile1 {{\"Profile\":{JsonSerializer.Serialize(Profiles.Profile1 ?? "", jsonOptions)},\"Desc\":{JsonSerializer.Serialize(Profiles.Description1 ?? "", jsonOptions)},\"Type\":{Profiles.Type1}}}\r");
                     Port.ReadLine();
-                    Port.Write($"setprofile2 {{\"Profile\":\"{Profiles.Profile2}\",\"Desc\":\"{Profiles.Description2}\",\"Type\":{Profiles.Type2}}}\r");
+                    Port.Write($"setprofile2 {{\"Profile\":{JsonSerializer.Serialize(Profiles.Profile2 ?? "", jsonOptions)},\"Desc\":{JsonSerializer.Serialize(Profiles.Description2 ?? "", jsonOptions)},\"Type\":{Profiles.Type2}}}\r");
                     Port.ReadLine();
-                    Port.Write($"setprofile3 {{\"Profile\":\"{Profiles.Profile3}\",\"Desc\":\"{Profiles.Description3}\",\"Type\":{Profiles.Type3}}}\r");
+                    Port.Write($"setprofile3 {{\"Profile\":{JsonSerializer.Serialize(Profiles.Profile3 ?? "", jsonOptions)},\"Desc\":{JsonSerializer.Serialize(Profiles.Description3 ?? "", jsonOptions)},\"Type\":{Profiles.Type3}}}\r");
                     Port.ReadLine();
-                    Port.Write($"setprofile4 {{\"Profile\":\"{Profiles.Profile4}\",\"Desc\":\"{Profiles.Description4}\",\"Type\":{Profiles.Type4}}}\r");
+                    Port.Write($"setprofile4 {{\"Profile\":{JsonSerializer.Serialize(Profiles.Profile4 ?? "", jsonOptions)},\"Desc\":{JsonSerializer.Serialize(Profiles.Description4 ?? "", jsonOptions)},\"Type\":{Profiles.Type4}}}\r");
                     Port.ReadLine();
                     // No reply is read after "save"; the next call's DiscardInBuffer drops whatever
                     // arrives.
