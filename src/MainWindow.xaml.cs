@@ -213,8 +213,12 @@ namespace Charger_v2_Manager
                 }
 
                 // Only daughter model 0 hides ports 3 and 4 on both tabs. Model 2 hides only their
-                // profile groups, so their status still shows. Nothing here sets them visible
-                // again, so a hidden group stays hidden after a later connect.
+                // profile groups, so their status still shows. They are made visible first, so a
+                // group hidden for an earlier unit shows again for a four-port one.
+                TheGUI.Port3GroupVisibile = "visible";
+                TheGUI.Port4GroupVisibile = "visible";
+                TheGUI.Port3ProfileGroupVisibile = "visible";
+                TheGUI.Port4ProfileGroupVisibile = "visible";
                 switch (charger_info.DaughterModelNum)
                 {
                     case 0:
