@@ -311,12 +311,12 @@ namespace Charger_v2_Manager
             openFileDialog.Filter = "Charger Profiles (*.chp)|*.chp";
             if (openFileDialog.ShowDialog() == true)
             {
-                // The file is read outside the try, so an unreadable file throws here, while a bad
-                // JSON body is caught below and leaves the port unchanged.
-                string jsonString = File.ReadAllText(openFileDialog.FileName);
-
                 try
                 {
+                    // An unreadable file or a bad JSON body is caught below, shown, and leaves the
+                    // port unchanged.
+                    string jsonString = File.ReadAllText(openFileDialog.FileName);
+
                     // Matching is case-insensitive through jsonOptions. The Type in the file is
                     // read but not copied; the port's type comes from its radio buttons.
                     profile = JsonSerializer.Deserialize<ChargerProfile>(jsonString, jsonOptions);
@@ -354,6 +354,7 @@ namespace Charger_v2_Manager
                 }
                 catch
                 { 
+                    MessageBox.Show("The profile file could not be loaded.");
                 }
             }            
         }
