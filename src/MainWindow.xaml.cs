@@ -417,7 +417,16 @@ namespace Charger_v2_Manager
             profiles.Description4 = port4Profile.Description;
             profiles.Type4 = TheGUI.Port4RadioButton;
 
-            charger.SetProfile(profiles);
+            // A charger that is unplugged or does not answer throws here; that is shown instead
+            // of closing the program.
+            try
+            {
+                charger.SetProfile(profiles);
+            }
+            catch
+            {
+                MessageBox.Show("The profiles could not be written to the charger.");
+            }
 
         }
     }
