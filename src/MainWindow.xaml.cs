@@ -199,15 +199,15 @@ namespace Charger_v2_Manager
                 
                 // charger_model stays empty for a core number outside 0 to 3, and the
                 // daughter-board line is appended to whatever is here.
-                switch (charger_info.CoreModelNum)
+                switch ((ChargerInterface.core_models)charger_info.CoreModelNum)
                 {
-                    case 0:
+                    case ChargerInterface.core_models.CHARGER_CORE_2_TYPE_A:
                         charger_model = "Charger v2 Core HW1.1 (2 x 12.5w Smart Type A)"; break;
-                    case 1:
+                    case ChargerInterface.core_models.CHARGER_CORE_UNKNOWN1:
                         charger_model = "Core unknown, please update manager software"; break;
-                    case 2:
+                    case ChargerInterface.core_models.CHARGER_CORE_UNKNOWN2:
                         charger_model = "Core unknown, please update manager software"; break;
-                    case 3:
+                    case ChargerInterface.core_models.CHARGER_CORE_UNKNOWN3:
                         charger_model = "Core unknown, please update manager software"; break;
                     default: break;
                 }
@@ -219,22 +219,22 @@ namespace Charger_v2_Manager
                 TheGUI.Port4GroupVisibile = "visible";
                 TheGUI.Port3ProfileGroupVisibile = "visible";
                 TheGUI.Port4ProfileGroupVisibile = "visible";
-                switch (charger_info.DaughterModelNum)
+                switch ((ChargerInterface.exp_models)charger_info.DaughterModelNum)
                 {
-                    case 0:
+                    case ChargerInterface.exp_models.EXP_NOT_INSTALLED:
                         TheGUI.Port3GroupVisibile = "hidden";
                         TheGUI.Port4GroupVisibile = "hidden";
                         TheGUI.Port3ProfileGroupVisibile = "hidden";
                         TheGUI.Port4ProfileGroupVisibile = "hidden";
                         break;
-                    case 1:
+                    case ChargerInterface.exp_models.EXP_TWO_TYPE_A_15W:
                         charger_model += "\nCharger Type A expansion HW1.1 (2 x 12.5w Smart Type A)"; break;
-                    case 2:
+                    case ChargerInterface.exp_models.EXP_TWO_TYPE_C_15W:
                         TheGUI.Port3ProfileGroupVisibile = "hidden";
                         TheGUI.Port4ProfileGroupVisibile = "hidden";
                         charger_model += "\nCharger Type C expansion HW1.3 (2 x 15w Type C)";
                         break;
-                    case 3:
+                    case ChargerInterface.exp_models.EXP_UNKNOWN2:
                         charger_model += "\nCore unknown, please update manager software"; break;
                     default: break;
                 }
