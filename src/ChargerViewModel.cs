@@ -288,7 +288,7 @@ namespace Charger_v2_Manager
                 //Update all bools unconditionally
                 OnPropertyChanged("Port1RadioButtonAsAuto");
                 OnPropertyChanged("Port1RadioButtonAsStatic");
-                OnPropertyChanged(("Port1RadioButtonAsCustom"));
+                OnPropertyChanged("Port1RadioButtonAsCustom");
             }
         }
 
@@ -338,7 +338,7 @@ namespace Charger_v2_Manager
                 //Update all bools unconditionally
                 OnPropertyChanged("Port2RadioButtonAsAuto");
                 OnPropertyChanged("Port2RadioButtonAsStatic");
-                OnPropertyChanged(("Port2RadioButtonAsCustom"));
+                OnPropertyChanged("Port2RadioButtonAsCustom");
             }
         }
 
@@ -384,7 +384,7 @@ namespace Charger_v2_Manager
                 //Update all bools unconditionally
                 OnPropertyChanged("Port3RadioButtonAsAuto");
                 OnPropertyChanged("Port3RadioButtonAsStatic");
-                OnPropertyChanged(("Port3RadioButtonAsCustom"));
+                OnPropertyChanged("Port3RadioButtonAsCustom");
             }
         }
 
@@ -430,7 +430,7 @@ namespace Charger_v2_Manager
                 //Update all bools unconditionally
                 OnPropertyChanged("Port4RadioButtonAsAuto");
                 OnPropertyChanged("Port4RadioButtonAsStatic");
-                OnPropertyChanged(("Port4RadioButtonAsCustom"));
+                OnPropertyChanged("Port4RadioButtonAsCustom");
             }
         }
 

@@ -67,7 +67,7 @@ namespace Charger_v2_Manager
         /// </summary>
         private void Port_status_DoWork(object? sender, DoWorkEventArgs e)
         {
-            ChargerInterface.ChargerData data = new ChargerInterface.ChargerData();
+            ChargerInterface.ChargerData data;
 
             while (true)
             {
@@ -178,9 +178,7 @@ namespace Charger_v2_Manager
             // result goes to the "not connected" message below.
             if (charger.Connect($"{SerialPortComboBox.Text}") == true)
             {
-                ChargerInterface.ChergerInfo charger_info = new ChargerInterface.ChergerInfo();
-
-                charger_info = charger.GetInfo();
+                ChargerInterface.ChergerInfo charger_info = charger.GetInfo();
                 
                 TheGUI.SerialNumber = charger_info.SerialNumber;
                 // FWVersion packs three version bytes into one int, highest first: 0x010203
@@ -243,9 +241,7 @@ namespace Charger_v2_Manager
 
                 // Descriptions, profiles and types come from the device, so Apply sends back what
                 // the charger holds for any port not loaded from a file since this Connect.
-                ChargerInterface.ChargerProfiles charger_profile = new ChargerInterface.ChargerProfiles();
-
-                charger_profile = charger.GetProfiles();
+                ChargerInterface.ChargerProfiles charger_profile = charger.GetProfiles();
 
                 TheGUI.Profile1Description = charger_profile.Description1;
                 TheGUI.Profile2Description = charger_profile.Description2;
@@ -305,7 +301,7 @@ namespace Charger_v2_Manager
 
         public void ProfileLoadButton_Click(object sender, RoutedEventArgs e)
         {
-            ChargerProfile profile = new ChargerProfile();
+            ChargerProfile profile;
             OpenFileDialog openFileDialog = new OpenFileDialog();
 
             openFileDialog.Filter = "Charger Profiles (*.chp)|*.chp";
